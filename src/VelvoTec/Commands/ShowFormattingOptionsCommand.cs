@@ -1,0 +1,28 @@
+using System;
+using System.Windows;
+using Community.VisualStudio.Toolkit;
+using Microsoft.VisualStudio.Shell;
+using VelvoTec.ToolWindows;
+using VelvoTec.Utilities;
+
+namespace VelvoTec.Commands
+{
+    /// <summary>
+    /// The command ID must match the ID declared in the command table.
+    /// </summary>
+    [Command(0x0100)]
+    internal sealed class ShowFormattingOptionsCommand : BaseCommand<ShowFormattingOptionsCommand>
+    {
+        protected override async System.Threading.Tasks.Task ExecuteAsync(OleMenuCmdEventArgs e)
+        {
+            try
+            {
+                // Show the Tool Window (single instance)
+                await FormattingOptionsWindow.ShowAsync();
+            }
+            catch (Exception)
+            {
+            }
+        }
+    }
+}
