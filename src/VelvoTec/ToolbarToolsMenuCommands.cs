@@ -72,21 +72,24 @@ namespace VelvoTec {
                 var toolWindow = GetToolWindowControl();
                 if (toolWindow != null)
                     toolWindow.ToolbarAbout();
-                else {
-                    // Uses the cached licence result, so the About box does not read the licence
-                    // file again.
-                    bool isPro = LicenseChecker.IsLicenseValidCached();
-                    string licenseStatus = isPro ? "Pro License" : "Free Version";
-                    System.Windows.MessageBox.Show(
-                        $"VelvoTec Extension\n\nLicense: {licenseStatus}\n\nWebsite: https://www.formatter.example\nSupport: info@formatter.example",
-                        "About VelvoTec",
-                        MessageBoxButton.OK,
-                        MessageBoxImage.Information);
-                }
+                else
+                    ShowAbout();
             }
             catch (Exception ex) {
                 DebugLogger.LogException("ToolbarToolsMenu.OnAbout", ex);
             }
+        }
+
+        internal static void ShowAbout() {
+            // Uses the cached licence result, so the About box does not read the licence
+            // file again.
+            bool isPro = LicenseChecker.IsLicenseValidCached();
+            string licenseStatus = isPro ? "Pro License" : "Free Version";
+            System.Windows.MessageBox.Show(
+                $"VelvoTec Extension\n\nLicense: {licenseStatus}\n\nWebsite: https://www.formatter.example\nSupport: info@formatter.example",
+                "About VelvoTec",
+                MessageBoxButton.OK,
+                MessageBoxImage.Information);
         }
 
         private static FormattingOptionsWindowControl GetToolWindowControl() {

@@ -1,10 +1,12 @@
 using System;
 using System.ComponentModel.Design;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Community.VisualStudio.Toolkit;
 using Microsoft.VisualStudio.Shell;
+using VelvoTec.Utilities;
 using Task = System.Threading.Tasks.Task;
 
 namespace VelvoTec
@@ -17,6 +19,7 @@ namespace VelvoTec
     [InstalledProductRegistration(Vsix.Name, Vsix.Description, Vsix.Version)]
     [ProvideMenuResource("Menus.ctmenu", 1)]
     [Guid(PackageGuids.VelvoTecVSIXString)]
+    [ProvideOptionPage(typeof(OptionsProvider.GeneralOptions), "VelvoTec", "General", 0, 0, true)]
     [ProvideToolWindow(typeof(VelvoTec.ToolWindows.FormattingOptionsWindow.Pane), Style = VsDockStyle.Tabbed, Window = "{3AE79031-E1BC-11D0-8F78-00A0C9110057}")]
     public sealed class VelvoTecVSIXPackage : ToolkitPackage
     {
@@ -40,6 +43,19 @@ namespace VelvoTec
             // Each initializer returns early without an error if the menu command service is
             // missing, so a toolbar can stay empty with no message.
             await ToggleToolbarCommand.InitializeAsync(this);
+
+            // One-time migration of the old Visual Studio profiles, on the main thread
+            await JoinableTaskFactory.SwitchToMainThreadAsync(cancellationToken);
+            SharedProfileStorage.SetGeneralOptions(await General.GetLiveInstanceAsync());
+            var schema = OptionsSchema.Load();
+            MigrationService.MigrateIfNeeded(
+                schema.ToDictionary(p => p.Id.ToUpperInvariant(), p => p.Name),
+                schema.ToDictionary(p => p.Name, p => p.Id),
+                schema.ToDictionary(p => p.Id.ToUpperInvariant(), p => p.Type));
+            if (MigrationService.PendingMigrationMessage != null)
+            {
+                await VS.MessageBox.ShowAsync("VelvoTec", MigrationService.PendingMigrationMessage);
+            }
         }
 
         #endregion

@@ -278,15 +278,16 @@ namespace VelvoTec.Utilities
                 if (idToName.TryGetValue(key, out string cleanName))
                 {
                     string val = kvp.Value?.ToString() ?? "";
-                    // Values are inserted without JSON escaping, so a quote or backslash in a
-                    // value yields invalid JSON.
-                    lines.Add($"    \"{cleanName}\" : \"{val}\"");
+                    // Names and values are written as escaped JSON strings.
+                    lines.Add($"    {JsonConvert.ToString(cleanName)} : {JsonConvert.ToString(val)}");
                 }
             }
 
-            // The trailing comma is always appended because the "endList" line follows. With no
-            // mapped settings this produces a lone "," line between the sentinels.
-            sb.AppendLine(string.Join(",\n", lines) + ",");
+            // Each line ends with a comma because the "endList" line follows.
+            foreach (string line in lines)
+            {
+                sb.AppendLine(line + ",");
+            }
             sb.AppendLine("    \"endList\" : \"true\"");
             sb.Append("}");
             return sb.ToString();

@@ -1,0 +1,61 @@
+using com.velvotec.api.enums;
+
+namespace TellaLin {
+    /// <summary>
+    /// One coloured piece of the formatted SQL with its length and start, in characters and in
+    /// UTF-8 bytes.
+    /// </summary>
+    public class NppToken {
+        private readonly string text;
+        private readonly TokenColorGroup colorGroup;
+        private short lengthANSI;
+        private short lengthUTF8;
+        private int positionANSI;
+        private int positionUTF8;
+
+        public NppToken(string text, TokenColorGroup colorGroup) {
+            this.text = text;
+            this.colorGroup = colorGroup;
+        }
+
+        public string getText() {
+            return text;
+        }
+
+        public TokenColorGroup getColorGroup() {
+            return colorGroup;
+        }
+
+        public short getLengthANSI() {
+            return lengthANSI;
+        }
+
+        public void setLengthANSI(short lengthANSI) {
+            this.lengthANSI = lengthANSI;
+        }
+
+        public short getLengthUTF8() {
+            return lengthUTF8;
+        }
+
+        public void setLengthUTF8(short lengthUTF8) {
+            this.lengthUTF8 = lengthUTF8;
+        }
+
+        public int getPositionANSI() {
+            return positionANSI;
+        }
+
+        public void setPositionANSI(int positionANSI) {
+            this.positionANSI = positionANSI;
+        }
+
+        public int getPositionUTF8() {
+            return positionUTF8;
+        }
+
+        public void setPositionUTF8(int positionUTF8) {
+            this.positionUTF8 = positionUTF8;
+        }
+    }
+}
