@@ -13,12 +13,12 @@ namespace com.velvotec.api
     /// </summary>
     public class SQLFormatter
     {
-        private static readonly string[] CLAUSES = { "SELECT", "FROM", "WHERE", "GROUP BY", "HAVING", "ORDER BY",
-            "UNION ALL", "UNION", "INSERT INTO", "VALUES", "UPDATE", "SET", "DELETE FROM" };
+        private static readonly string[][] CLAUSES = words("SELECT", "FROM", "WHERE", "GROUP BY", "HAVING", "ORDER BY",
+            "UNION ALL", "UNION", "INSERT INTO", "VALUES", "UPDATE", "SET", "DELETE FROM");
         private static readonly KN[] CLAUSE_NAMES = { KN.SELECT, KN.FROM, KN.WHERE, KN.GROUP_BY, KN.HAVING, KN.ORDER_BY,
             KN.UNION, KN.UNION, KN.INSERT_INTO, KN.INSERT_VALUES, KN.UPDATE, KN.SET_IN_UPDATE, KN.DELETE };
-        private static readonly string[] JOINS = { "JOIN", "INNER JOIN", "CROSS JOIN", "LEFT JOIN", "LEFT OUTER JOIN",
-            "RIGHT JOIN", "RIGHT OUTER JOIN", "FULL JOIN", "FULL OUTER JOIN" };
+        private static readonly string[][] JOINS = words("JOIN", "INNER JOIN", "CROSS JOIN", "LEFT JOIN", "LEFT OUTER JOIN",
+            "RIGHT JOIN", "RIGHT OUTER JOIN", "FULL JOIN", "FULL OUTER JOIN");
         private static readonly string[] COMPARISONS = { "=", "<>", "!=", "<", ">", "<=", ">=" };
 
         private readonly OptionsApi options;
@@ -192,14 +192,19 @@ namespace com.velvotec.api
             return result;
         }
 
+        private static string[][] words(params string[] phrases)
+        {
+            return Array.ConvertAll(phrases, phrase => phrase.Split(' '));
+        }
+
         /// <summary>
         /// The number of words of the first phrase that the tokens from i on spell, else 0.
         /// </summary>
-        private static int match(List<Token> tokens, int i, string[] phrases, out int which)
+        private static int match(List<Token> tokens, int i, string[][] phrases, out int which)
         {
             for (which = 0; which < phrases.Length; which++)
             {
-                string[] words = phrases[which].Split(' ');
+                string[] words = phrases[which];
                 int k = 0;
                 while (k < words.Length && i + k < tokens.Count && tokens[i + k].getText().ToUpperInvariant() == words[k])
                 {
