@@ -8,8 +8,8 @@ namespace TellaLin {
     public class NppToken {
         private readonly string text;
         private readonly TokenColorGroup colorGroup;
-        private short lengthANSI;
-        private short lengthUTF8;
+        private int lengthANSI;
+        private int lengthUTF8;
         private int positionANSI;
         private int positionUTF8;
 
@@ -26,19 +26,19 @@ namespace TellaLin {
             return colorGroup;
         }
 
-        public short getLengthANSI() {
+        public int getLengthANSI() {
             return lengthANSI;
         }
 
-        public void setLengthANSI(short lengthANSI) {
+        public void setLengthANSI(int lengthANSI) {
             this.lengthANSI = lengthANSI;
         }
 
-        public short getLengthUTF8() {
+        public int getLengthUTF8() {
             return lengthUTF8;
         }
 
-        public void setLengthUTF8(short lengthUTF8) {
+        public void setLengthUTF8(int lengthUTF8) {
             this.lengthUTF8 = lengthUTF8;
         }
 

@@ -35,10 +35,8 @@ namespace TellaLin {
                 // Multilingual Plane counts as 2.
                 var lengthANSI = text.Length;
                 var lengthUTF8 = System.Text.Encoding.UTF8.GetByteCount(text);
-                // The cast to short wraps silently for a token longer than 32767 units, while the
-                // int positions keep counting correctly.
-                t.setLengthANSI((short) lengthANSI);
-                t.setLengthUTF8((short) lengthUTF8);
+                t.setLengthANSI(lengthANSI);
+                t.setLengthUTF8(lengthUTF8);
                 t.setPositionANSI(positionANSI);
                 t.setPositionUTF8(positionUTF8);
 

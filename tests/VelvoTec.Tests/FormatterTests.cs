@@ -36,6 +36,10 @@ namespace VelvoTec.Tests
                 Assert.Equal(tokens[i - 1].getPositionUTF8() + tokens[i - 1].getLengthUTF8(), tokens[i].getPositionUTF8());
             }
             Assert.Equal(TokenColorGroup.DEFAULT_04, tokens[1].getColorGroup());
+
+            NppToken longString = new SQLFormatterNpp(Options()).formatSQLNpp("select '" + new string('x', 40000) + "'", false).getTokenList().Last();
+            Assert.Equal(40002, longString.getLengthANSI());
+            Assert.Equal(40002, longString.getLengthUTF8());
         }
 
         [Fact]
@@ -97,6 +101,26 @@ namespace VelvoTec.Tests
         {
             Assert.Equal("-- keep  THIS\nSELECT\n    'a  ''b''' /* x  y */;\n\nDELETE FROM\n    [My  Table]",
                 Format("-- keep  THIS\nselect 'a  ''b''' /* x  y */ ; delete from [My  Table]"));
+        }
+
+        [Fact]
+        public void TSqlTokensSurviveFormatting()
+        {
+            Assert.Equal("SET\n    @x += 1;\n\nSELECT\n    1.5e-3 /* a /* b */ c */,\n    $action,\n    geography::Point(1, 2),\n    \U0001D400b \U0001F600\n"
+                + "WHERE\n    a !< 2E+5",
+                Format("set @x+=1; select 1.5e-3 /* a /* b */ c */, $action, geography :: Point(1, 2), \U0001D400b \U0001F600 where a!<2E+5"));
+        }
+
+        [Fact]
+        public void GoAloneOnItsLineSeparatesBatches()
+        {
+            Assert.Equal("SELECT\n    a\nGO\n\nSELECT\n    b\nGO 2\n\nSELECT\n    c", Format("select a\n  go\nselect b\nGO 2\nselect c"));
+        }
+
+        [Fact]
+        public void KeywordAfterDotIsAName()
+        {
+            Assert.Equal("SELECT\n    t.Rank,\n    p.Left\nFROM\n    t\nWHERE\n    t.from = 1", Format("select t.Rank, p.Left from t where t.from = 1"));
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using com.velvotec.api.enums;
 using com.velvotec.api.tokens.token;
 using VelvoTec.Utilities;
@@ -19,7 +20,7 @@ namespace com.velvotec.api
             KN.UNION, KN.UNION, KN.INSERT_INTO, KN.INSERT_VALUES, KN.UPDATE, KN.SET_IN_UPDATE, KN.DELETE };
         private static readonly string[][] JOINS = words("JOIN", "INNER JOIN", "CROSS JOIN", "LEFT JOIN", "LEFT OUTER JOIN",
             "RIGHT JOIN", "RIGHT OUTER JOIN", "FULL JOIN", "FULL OUTER JOIN");
-        private static readonly string[] COMPARISONS = { "=", "<>", "!=", "<", ">", "<=", ">=" };
+        private static readonly string[] COMPARISONS = { "=", "<>", "!=", "<", ">", "<=", ">=", "!<", "!>" };
 
         private readonly OptionsApi options;
 
@@ -43,7 +44,8 @@ namespace com.velvotec.api
 
         public TokenList formatSQL(string unformattedStatement, bool debug)
         {
-            List<Token> tokens = tokenize(unformattedStatement);
+            var batches = new HashSet<Token>();
+            List<Token> tokens = tokenize(unformattedStatement, batches);
             var result = new TokenList();
             var outer = new Stack<Context>();
             var ctx = new Context();
@@ -57,18 +59,20 @@ namespace com.velvotec.api
             {
                 Token t = tokens[i];
                 string text = t.getText();
-                string word = text.ToUpperInvariant();
+                string word = t.getKeywordGroup() == KG.NONE ? "" : text.ToUpperInvariant();
+                bool separator = batches.Contains(t);
                 int breaks = 0;
                 int level = lineLevel;
                 int n;
 
-                if (prev != null && prev.getText() == ";")
+                // a GO line (with its count) stands alone, and a statement starts afresh after it or after ";"
+                if (prev != null && (prev.getText() == ";" || (separator && word == "GO") || (batches.Contains(prev) && !separator)))
                 {
                     outer.Clear();
                     ctx = new Context();
                     afterClause = afterComma = false;
                     keywordRest = 0;
-                    breaks = 2;
+                    breaks = separator ? 1 : 2;
                     level = 0;
                 }
                 else if (prev != null && prev.getText().StartsWith("--"))
@@ -206,7 +210,8 @@ namespace com.velvotec.api
             {
                 string[] words = phrases[which];
                 int k = 0;
-                while (k < words.Length && i + k < tokens.Count && tokens[i + k].getText().ToUpperInvariant() == words[k])
+                while (k < words.Length && i + k < tokens.Count && tokens[i + k].getKeywordGroup() != KG.NONE
+                    && tokens[i + k].getText().ToUpperInvariant() == words[k])
                 {
                     k++;
                 }
@@ -234,7 +239,7 @@ namespace com.velvotec.api
         {
             string before = prev.getText();
             string text = t.getText();
-            if (text == "," || text == ")" || text == ";" || text == "." || before == "(" || before == ".")
+            if (text == "," || text == ")" || text == ";" || text == "." || text == "::" || before == "(" || before == "." || before == "::")
             {
                 return false;
             }
@@ -264,9 +269,10 @@ namespace com.velvotec.api
             }
         }
 
-        private static List<Token> tokenize(string sql)
+        private static List<Token> tokenize(string sql, HashSet<Token> batches)
         {
             var tokens = new List<Token>();
+            int batchLineEnd = -1;
             int i = 0;
             while (i < sql.Length)
             {
@@ -290,8 +296,7 @@ namespace com.velvotec.api
                 }
                 else if (c == '/' && next == '*')
                 {
-                    i = sql.IndexOf("*/", i + 2, StringComparison.Ordinal);
-                    i = i < 0 ? sql.Length : i + 2;
+                    i = endOfComment(sql, i);
                     group = TokenColorGroup.COMMENT_07;
                 }
                 else if (c == '\'' || ((c == 'N' || c == 'n') && next == '\''))
@@ -306,24 +311,70 @@ namespace com.velvotec.api
                 }
                 else if (char.IsDigit(c) || ((c == '-' || c == '+') && char.IsDigit(next) && !endsValue(last)))
                 {
-                    // a sign right after an operator, a keyword or nothing belongs to the number
-                    for (i++; i < sql.Length && (char.IsLetterOrDigit(sql[i]) || sql[i] == '.'); i++) { }
+                    // a sign right after an operator, a keyword or nothing belongs to the number, as does the sign of an exponent
+                    for (i++; i < sql.Length && (char.IsLetterOrDigit(sql[i]) || sql[i] == '.'
+                        || ((sql[i] == '+' || sql[i] == '-') && (sql[i - 1] == 'e' || sql[i - 1] == 'E'))); i++) { }
                     group = TokenColorGroup.NUMBER_06;
                 }
-                else if (char.IsLetter(c) || c == '_' || c == '@' || c == '#')
+                else if (char.IsLetter(sql, i) || c == '_' || c == '@' || c == '#' || c == '$')
                 {
-                    for (i++; i < sql.Length && (char.IsLetterOrDigit(sql[i]) || "_@#$".IndexOf(sql[i]) >= 0); i++) { }
-                    keywordGroup = SQLKeywords.getGroup(sql.Substring(start, i - start));
+                    for (i++; i < sql.Length && (char.IsLetterOrDigit(sql, i) || char.IsLowSurrogate(sql[i]) || "_@#$".IndexOf(sql[i]) >= 0); i++) { }
+                    // a word after "." names a column, table or method
+                    keywordGroup = last != null && last.getText() == "." ? KG.NONE : SQLKeywords.getGroup(sql.Substring(start, i - start));
+                    if (keywordGroup != KG.NONE && sql.Substring(start, i - start).ToUpperInvariant() == "GO")
+                    {
+                        batchLineEnd = endOfBatchSeparator(sql, start, i);
+                    }
                     group = keywordGroup == KG.NONE ? TokenColorGroup.IDENTIFIER_03
                         : keywordGroup == KG.SQL_FUNCTION ? TokenColorGroup.FUNCTION_02 : TokenColorGroup.KEYWORD_01;
                 }
                 else
                 {
-                    i += (c == '<' || c == '>' || c == '!') && (next == '=' || next == '>') ? 2 : 1;
+                    i += ((c == '<' || c == '>' || c == '!') && (next == '=' || next == '>')) || (c == '!' && next == '<')
+                        || ("+-*/%&|^".IndexOf(c) >= 0 && next == '=') || (c == ':' && next == ':') || char.IsSurrogatePair(c, next) ? 2 : 1;
                 }
-                tokens.Add(new Token(sql.Substring(start, i - start).TrimEnd('\r'), group, keywordGroup));
+                var token = new Token(sql.Substring(start, i - start).TrimEnd('\r'), group, keywordGroup);
+                tokens.Add(token);
+                if (start < batchLineEnd)
+                {
+                    batches.Add(token);
+                }
             }
             return tokens;
+        }
+
+        /// <summary>
+        /// The end of the line of a GO that stands alone on it, with an optional count, else -1.
+        /// </summary>
+        private static int endOfBatchSeparator(string sql, int start, int end)
+        {
+            int lineStart = start == 0 ? 0 : sql.LastIndexOf('\n', start - 1) + 1;
+            int lineEnd = sql.IndexOf('\n', end);
+            lineEnd = lineEnd < 0 ? sql.Length : lineEnd;
+            bool alone = sql.Substring(lineStart, start - lineStart).Trim().Length == 0;
+            return alone && sql.Substring(end, lineEnd - end).Trim().All(char.IsDigit) ? lineEnd : -1;
+        }
+
+        /// <summary>
+        /// The end of a block comment, where comments nest; an unterminated one runs to the end.
+        /// </summary>
+        private static int endOfComment(string sql, int open)
+        {
+            int depth = 0;
+            for (int i = open; i + 1 < sql.Length; i++)
+            {
+                string pair = sql.Substring(i, 2);
+                if (pair == "/*" || pair == "*/")
+                {
+                    depth += pair == "/*" ? 1 : -1;
+                    if (depth == 0)
+                    {
+                        return i + 2;
+                    }
+                    i++;
+                }
+            }
+            return sql.Length;
         }
 
         private static bool endsValue(Token last)
