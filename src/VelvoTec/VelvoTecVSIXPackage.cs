@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Community.VisualStudio.Toolkit;
+using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell;
 using VelvoTec.Utilities;
 using Task = System.Threading.Tasks.Task;
@@ -16,6 +17,7 @@ namespace VelvoTec
     /// after the extension is reinstalled.
     /// </summary>
     [PackageRegistration(UseManagedResourcesOnly = true, AllowsBackgroundLoading = true)]
+    [ProvideAutoLoad(VSConstants.UICONTEXT.ShellInitialized_string, PackageAutoLoadFlags.BackgroundLoad)]
     [InstalledProductRegistration(Vsix.Name, Vsix.Description, Vsix.Version)]
     [ProvideMenuResource("Menus.ctmenu", 1)]
     [Guid(PackageGuids.VelvoTecVSIXString)]
@@ -27,6 +29,10 @@ namespace VelvoTec
 
         protected override async Task InitializeAsync(CancellationToken cancellationToken, IProgress<ServiceProgressData> progress)
         {
+            // Storage learns the shared root from General before any command or toolbar reads it
+            await JoinableTaskFactory.SwitchToMainThreadAsync(cancellationToken);
+            SharedProfileStorage.SetGeneralOptions(await General.GetLiveInstanceAsync());
+
             // Auto-registers all [Command()] classes in this assembly
             await this.RegisterCommandsAsync();
 
@@ -46,7 +52,6 @@ namespace VelvoTec
 
             // One-time migration of the old Visual Studio profiles, on the main thread
             await JoinableTaskFactory.SwitchToMainThreadAsync(cancellationToken);
-            SharedProfileStorage.SetGeneralOptions(await General.GetLiveInstanceAsync());
             var schema = OptionsSchema.Load();
             MigrationService.MigrateIfNeeded(
                 schema.ToDictionary(p => p.Id.ToUpperInvariant(), p => p.Name),

@@ -146,8 +146,9 @@ namespace VelvoTec.ToolWindows
                 return;
             }
             SharedProfileStorage.SetTeamProfilesPath(folder);
-            // the team names now come from the new folder
+            // the team names, and in team mode the profile shown, now come from the new folder
             ToolbarState.NotifyProfileNamesChanged();
+            LoadProfile();
         }
 
         public void ToolbarReportFeedback()
