@@ -21,6 +21,8 @@ namespace com.velvotec.api
         private static readonly string[][] JOINS = words("JOIN", "INNER JOIN", "CROSS JOIN", "LEFT JOIN", "LEFT OUTER JOIN",
             "RIGHT JOIN", "RIGHT OUTER JOIN", "FULL JOIN", "FULL OUTER JOIN");
         private static readonly string[] COMPARISONS = { "=", "<>", "!=", "<", ">", "<=", ">=", "!<", "!>" };
+        private static readonly string[] TWO_CHAR_OPERATORS = { "<=", ">=", "<>", ">>", "!=", "!<", "!>", "::",
+            "+=", "-=", "*=", "/=", "%=", "&=", "|=", "^=" };
 
         private readonly OptionsApi options;
 
@@ -319,9 +321,10 @@ namespace com.velvotec.api
                 else if (char.IsLetter(sql, i) || c == '_' || c == '@' || c == '#' || c == '$')
                 {
                     for (i++; i < sql.Length && (char.IsLetterOrDigit(sql, i) || char.IsLowSurrogate(sql[i]) || "_@#$".IndexOf(sql[i]) >= 0); i++) { }
+                    string name = sql.Substring(start, i - start);
                     // a word after "." names a column, table or method
-                    keywordGroup = last != null && last.getText() == "." ? KG.NONE : SQLKeywords.getGroup(sql.Substring(start, i - start));
-                    if (keywordGroup != KG.NONE && sql.Substring(start, i - start).ToUpperInvariant() == "GO")
+                    keywordGroup = last != null && last.getText() == "." ? KG.NONE : SQLKeywords.getGroup(name);
+                    if (keywordGroup != KG.NONE && name.ToUpperInvariant() == "GO")
                     {
                         batchLineEnd = endOfBatchSeparator(sql, start, i);
                     }
@@ -330,8 +333,7 @@ namespace com.velvotec.api
                 }
                 else
                 {
-                    i += ((c == '<' || c == '>' || c == '!') && (next == '=' || next == '>')) || (c == '!' && next == '<')
-                        || ("+-*/%&|^".IndexOf(c) >= 0 && next == '=') || (c == ':' && next == ':') || char.IsSurrogatePair(c, next) ? 2 : 1;
+                    i += Array.IndexOf(TWO_CHAR_OPERATORS, new string(new[] { c, next })) >= 0 || char.IsSurrogatePair(c, next) ? 2 : 1;
                 }
                 var token = new Token(sql.Substring(start, i - start).TrimEnd('\r'), group, keywordGroup);
                 tokens.Add(token);
@@ -363,10 +365,10 @@ namespace com.velvotec.api
             int depth = 0;
             for (int i = open; i + 1 < sql.Length; i++)
             {
-                string pair = sql.Substring(i, 2);
-                if (pair == "/*" || pair == "*/")
+                bool opens = sql[i] == '/' && sql[i + 1] == '*';
+                if (opens || (sql[i] == '*' && sql[i + 1] == '/'))
                 {
-                    depth += pair == "/*" ? 1 : -1;
+                    depth += opens ? 1 : -1;
                     if (depth == 0)
                     {
                         return i + 2;
