@@ -114,7 +114,8 @@ namespace VelvoTec.Tests
         [Fact]
         public void GoAloneOnItsLineSeparatesBatches()
         {
-            Assert.Equal("SELECT\n    a\nGO\n\nSELECT\n    b\nGO 2\n\nSELECT\n    c", Format("select a\n  go\nselect b\nGO 2\nselect c"));
+            Assert.Equal("SELECT\n    a\nGO\n\nSELECT\n    b\nGO 2\n\nSELECT\n    c\nGO -- next\n\nSELECT\n    d\nGO 2 /* twice */\n\nSELECT\n    e GO /* x */\nSELECT\n    f",
+                Format("select a\n  go\nselect b\nGO 2\nselect c\nGO -- next\nselect d\nGO 2 /* twice */\nselect e\nGO /* x */ select f"));
         }
 
         [Fact]

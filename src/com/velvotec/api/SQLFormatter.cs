@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using com.velvotec.api.enums;
 using com.velvotec.api.tokens.token;
 using VelvoTec.Utilities;
@@ -346,15 +345,41 @@ namespace com.velvotec.api
         }
 
         /// <summary>
-        /// The end of the line of a GO that stands alone on it, with an optional count, else -1.
+        /// The end of the line of a GO that stands alone on it, with an optional count and then
+        /// only a comment, else -1.
         /// </summary>
         private static int endOfBatchSeparator(string sql, int start, int end)
         {
             int lineStart = start == 0 ? 0 : sql.LastIndexOf('\n', start - 1) + 1;
-            int lineEnd = sql.IndexOf('\n', end);
-            lineEnd = lineEnd < 0 ? sql.Length : lineEnd;
             bool alone = sql.Substring(lineStart, start - lineStart).Trim().Length == 0;
-            return alone && sql.Substring(end, lineEnd - end).Trim().All(char.IsDigit) ? lineEnd : -1;
+            int i = skipBlanks(sql, end);
+            while (i < sql.Length && char.IsDigit(sql[i]))
+            {
+                i++;
+            }
+            i = skipBlanks(sql, i);
+            if (string.CompareOrdinal(sql, i, "/*", 0, 2) == 0)
+            {
+                i = skipBlanks(sql, endOfComment(sql, i));
+            }
+            if (string.CompareOrdinal(sql, i, "--", 0, 2) == 0)
+            {
+                i = sql.IndexOf('\n', i);
+                i = i < 0 ? sql.Length : i;
+            }
+            return alone && (i == sql.Length || sql[i] == '\n') ? i : -1;
+        }
+
+        /// <summary>
+        /// The first position from i on that is not a blank of the same line.
+        /// </summary>
+        private static int skipBlanks(string sql, int i)
+        {
+            while (i < sql.Length && sql[i] != '\n' && char.IsWhiteSpace(sql[i]))
+            {
+                i++;
+            }
+            return i;
         }
 
         /// <summary>
