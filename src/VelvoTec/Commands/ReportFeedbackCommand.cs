@@ -48,7 +48,6 @@ namespace VelvoTec.Commands
             catch (Exception ex)
             {
                 DebugLogger.LogException("ReportFeedbackCommand.ExecuteAsync", ex);
-                // Unlike the options command, this command reports errors to the user.
                 System.Windows.MessageBox.Show($"Error opening feedback window:\n{ex.Message}",
                     "VelvoTec", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
             }

@@ -20,8 +20,11 @@ namespace VelvoTec.Commands
                 // Show the Tool Window (single instance)
                 await FormattingOptionsWindow.ShowAsync();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                DebugLogger.LogException("ShowFormattingOptionsCommand.ExecuteAsync", ex);
+                MessageBox.Show($"Error opening formatting options:\n{ex.Message}",
+                    "VelvoTec", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
     }
