@@ -26,7 +26,7 @@ namespace VelvoTec
             // registered and _command stays null.
             if (await package.GetServiceAsync(typeof(IMenuCommandService)) is OleMenuCommandService commandService)
             {
-                var toggleCommandId = new CommandID(PackageGuids.VelvoTecVSIX, 2304);
+                var toggleCommandId = new CommandID(PackageGuids.VelvoTecVSIX, PackageIds.ToggleToolbar);
                 _command = new OleMenuCommand(OnExecute, toggleCommandId);
                 _command.BeforeQueryStatus += OnBeforeQueryStatus;
                 commandService.AddCommand(_command);

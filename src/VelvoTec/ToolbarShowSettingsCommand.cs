@@ -46,7 +46,7 @@ namespace VelvoTec {
                     var frame = existingPane.Frame as Microsoft.VisualStudio.Shell.Interop.IVsWindowFrame;
                     // The button toggles: a visible window is hidden; otherwise the window is
                     // shown, or created first.
-                    if (frame != null && frame.IsVisible() == 0) { // 0 = S_OK (Visible)
+                    if (frame != null && frame.IsVisible() == Microsoft.VisualStudio.VSConstants.S_OK) {
                         frame.Hide();
                         return;
                     }

@@ -7,7 +7,7 @@ using VelvoTec.ToolWindows;
 
 namespace VelvoTec.Commands
 {
-    [Command(0x0800)]
+    [Command(PackageIds.ReportFeedback)]
     internal sealed class ReportFeedbackCommand : BaseCommand<ReportFeedbackCommand>
     {
         protected override async Task ExecuteAsync(OleMenuCmdEventArgs e)

@@ -10,7 +10,7 @@ namespace VelvoTec.Commands
     /// <summary>
     /// The command ID must match the ID declared in the command table.
     /// </summary>
-    [Command(0x0100)]
+    [Command(PackageIds.MyCommand0)]
     internal sealed class ShowFormattingOptionsCommand : BaseCommand<ShowFormattingOptionsCommand>
     {
         protected override async System.Threading.Tasks.Task ExecuteAsync(OleMenuCmdEventArgs e)
