@@ -46,12 +46,6 @@ namespace VelvoTec
                 }
 
                 // Try to find and toggle the toolbar
-                var toolbarGuid = PackageGuids.VelvoTecVSIX;
-                
-                // This value is never read; only the direct toggle of bar.Visible below changes
-                // the toolbar.
-                bool isVisible = IsToolbarVisible();
-                
                 // Try using DTE2 CommandBars
                 try
                 {
