@@ -13,10 +13,6 @@ namespace VelvoTec.ToolWindows
 {
     public partial class FeedbackWindow : Window
     {
-        /// <summary>
-        /// This field is never read in this class.
-        /// </summary>
-        private bool _hasSelectedEntry = false;
         private bool _isPlaceholder = false;
         private readonly string _placeholderText = "Please describe your feedback, issue, or idea...\n\nFor formatting issues, include:\n- What SQL did you format?\n- What did you expect?\n- What happened instead?";
 
@@ -243,10 +239,10 @@ namespace VelvoTec.ToolWindows
                 var process = System.Diagnostics.Process.GetCurrentProcess();
                 // MainModule can throw, for example on access denied; the catch maps that to
                 // "Unknown".
-                var path = process.MainModule?.FileVersionInfo;
-                if (path != null)
+                var versionInfo = process.MainModule?.FileVersionInfo;
+                if (versionInfo != null)
                 {
-                    return $"{path.ProductName} {path.FileVersion}";
+                    return $"{versionInfo.ProductName} {versionInfo.FileVersion}";
                 }
                 return "Unknown";
             }
