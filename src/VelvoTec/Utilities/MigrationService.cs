@@ -136,10 +136,9 @@ namespace VelvoTec.Utilities
             ThreadHelper.ThrowIfNotOnUIThread(nameof(PerformMigration));
 
             string profilesPath = SharedProfileStorage.GetSharedProfilesPath();
-            // This must be read before the folder is created below. Despite its name, it is true
-            // when the folder already holds at least one profileN.json. It only chooses which
-            // message is shown.
-            bool isFirstInstallation = Directory.Exists(profilesPath) && SharedProfilesExist(profilesPath);
+            // This must be read before the folder is created below. It is true when the folder
+            // already holds at least one profileN.json. It only chooses which message is shown.
+            bool sharedProfilesExisted = Directory.Exists(profilesPath) && SharedProfilesExist(profilesPath);
 
             // Ensure profiles directory exists
             if (!Directory.Exists(profilesPath))
@@ -169,7 +168,7 @@ namespace VelvoTec.Utilities
             SetMigrationFlag();
 
             // Set message for display after VelvoTec is fully initialized
-            if (!isFirstInstallation)
+            if (!sharedProfilesExisted)
             {
                 PendingMigrationMessage = $"Your profiles have been migrated to:\n\n{profilesPath}\n\nA backup of your old profiles has been saved to:\n\n{backupPath}";
             }
@@ -220,7 +219,7 @@ namespace VelvoTec.Utilities
                     // file.
                     if (settings == null || settings.Count == 0)
                     {
-                        DebugLogger.Log($"Migration Step 2: Profile {profileNumber} is istEmpty – skipping");
+                        DebugLogger.Log($"Migration Step 2: Profile {profileNumber} is empty – skipping");
                         continue;
                     }
 
